@@ -14,6 +14,14 @@ namespace IniIO
 		/// </summary>
 		private byte charset = 0;
 
+		/// <summary>
+		/// Registriert einmalig die Codepages (1252, 1251, 932, ...), die GetString zum Umwandeln braucht;
+		/// unter .NET (nicht .NET Framework) gibt es sie erst danach
+		/// </summary>
+		static IniFile()
+		{
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+		}
 
 		/// <summary>
 		/// IniFile-Klasse ohne Pfadangaben erstellen - Pfad muss später mittels SetComplettIniFilePath gesetzt werden
