@@ -111,7 +111,7 @@ static int find_key(const char *text, size_t len, const char *app, const char *k
 	{
 		if (line.is_section)
 			in_app = same_name(&line, app);
-		else if (in_app && line.value && same_name(&line, key))
+		else if (in_app && same_name(&line, key))
 		{
 			*found = line;
 			return 1;
@@ -135,11 +135,12 @@ int GetPrivateProfileString(const char *lpAppName, const char *lpKeyName, const 
 	size_t len;
 	Line line;
 	char *text = read_file(lpFileName, &len);
+	const char *def = lpDefault ? lpDefault : "";
 	int rc;
 	if (text && find_key(text, len, lpAppName, lpKeyName, &line))
 		rc = copy_out(lpReturnedString, nSize, line.value, line.value_len);
 	else
-		rc = copy_out(lpReturnedString, nSize, lpDefault ? lpDefault : "", lpDefault ? strlen(lpDefault) : 0);
+		rc = copy_out(lpReturnedString, nSize, def, strlen(def));
 	free(text);
 	return rc;
 }
