@@ -49,7 +49,7 @@ static int is_blank(char c)
 	return c == ' ' || c == '\t' || c == '\r';
 }
 
-/* Drops spaces and tabs around the text from *s to *e. */
+/* Drops spaces, tabs and the CR of a CRLF line around the text from *s to *e. */
 static void trim(const char **s, const char **e)
 {
 	while (*s < *e && is_blank(**s))
