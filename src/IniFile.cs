@@ -79,13 +79,13 @@ namespace IniIO
 			//otherwise they will be skipped by the trim function.
 			result = result.Replace("\0", " ");
 
-			// Backslash-escaped quotes and "\n" sequences in the stored value are unescaped here,
-			// so reading returns a real quote or line break.
-			result = result.Replace("\\\"", "\"");
-			result = result.Replace("\\n", "\n");
+			// Backslash-escaped backslashes, quotes and "\n" sequences in the stored value are unescaped
+			// here in one pass, so reading returns a real backslash, quote or line break.
+			result = System.Text.RegularExpressions.Regex.Replace(result, "\\\\([\\\\\"n])", m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value);
 
 			//make sure, no whitespaces are left around string:
-			return result.Trim();
+			//only ASCII ones, as the chars are still bytes and 0x85 or 0xA0 may belong to a character of the code page
+			return result.Trim(' ', '\t', '\n', '\v', '\f', '\r');
 		}
 
 		/// <summary>
@@ -184,9 +184,8 @@ namespace IniIO
 				
 				//convert the string from windows ANSI to the system's default charset
                 string converted = System.Text.Encoding.GetEncoding(
-					this.GetCodePage(this.charset)).GetString(System.Text.Encoding.Unicode.GetBytes(result));
-				// Removes the NUL characters produced by decoding the zero high bytes of the
-				// UTF-16 buffer.
+					this.GetCodePage(this.charset)).GetString(System.Text.Encoding.Latin1.GetBytes(result));
+				// Removes any NUL characters left in the decoded value.
 				converted=converted.Replace("\0","");
                 return converted;
 			}
@@ -252,11 +251,9 @@ namespace IniIO
 				this.FullIniFile);
 			if(Rc>0)
 			{
-				// ByteToString turns every NUL into a space and trims, so the names become
-				// space-separated.
-				string res=this.ByteToString(ByteArray);
+				// The names are NUL-separated; each byte becomes a char of the same value, as in ByteToString.
 				//die einzelnen sectionnames zu einem Stringarray umwandeln
-				return res.Split(' ');
+				return System.Text.Encoding.Latin1.GetString(ByteArray, 0, Rc).TrimEnd('\0').Split('\0');
 			}
 			else return null;
 		}
@@ -275,7 +272,9 @@ namespace IniIO
 			bool result = Kernel32.WritePrivateProfileStringA(
 				this.StringToByte(AppName),
 				this.StringToByte(KeyName),
-				this.StringToByte(Value),
+				// Encoded with the charset's code page and escaped, as GetString unescapes and decodes it.
+				this.StringToByte(System.Text.Encoding.Latin1.GetString(System.Text.Encoding.GetEncoding(
+					this.GetCodePage(this.charset)).GetBytes(Value)).Replace("\\", "\\\\").Replace("\n", "\\n")),
 				this.FullIniFile);
 			return result;
 		}

@@ -40,11 +40,13 @@ namespace IniIO.Tests
 		[Fact]
 		public void GetString_DecodesWithTheCharSetsCodePage()
 		{
-			IniFile ini = new IniFile(this.WriteIni(new byte[] { (byte)'[', (byte)'s', (byte)']', (byte)'\n', (byte)'k', (byte)'=', 0xE4 }));
+			IniFile ini = new IniFile(this.WriteIni("[s]\nk=\xE4\nj=\x82\xB6\x82\xE1\x82\xA0\n"));
 
 			Assert.Equal("ä", ini.GetString("s", "k"));
 			ini.SetCharSet(204);
 			Assert.Equal("д", ini.GetString("s", "k"));
+			ini.SetCharSet(128);
+			Assert.Equal("じゃあ", ini.GetString("s", "j"));
 		}
 
 		[Fact]
@@ -70,9 +72,9 @@ namespace IniIO.Tests
 		[Fact]
 		public void GetSectionNames_ListsEverySection()
 		{
-			IniFile ini = new IniFile(this.WriteIni("; comment\n[first]\na=1\n\n[second]\n[third]\nb=2"));
+			IniFile ini = new IniFile(this.WriteIni("; comment\n[first]\na=1\n\n[second]\n[third one]\nb=2"));
 
-			Assert.Equal(new[] { "first", "second", "third" }, ini.GetSectionNames());
+			Assert.Equal(new[] { "first", "second", "third one" }, ini.GetSectionNames());
 		}
 
 		[Fact]
@@ -84,6 +86,11 @@ namespace IniIO.Tests
 			Assert.True(ini.SetString("s", "k", "hello world"));
 			Assert.Equal("hello world", ini.GetString("s", "k"));
 			Assert.Equal("[s]\nk=hello world\n", File.ReadAllText(path));
+			Assert.True(ini.SetString("s", "path", "C:\\new\\x\nnext line"));
+			Assert.Equal("C:\\new\\x\nnext line", ini.GetString("s", "path"));
+			ini.SetCharSet(204);
+			Assert.True(ini.SetString("s", "ru", "Привет"));
+			Assert.Equal("Привет", ini.GetString("s", "ru"));
 		}
 
 		[Fact]
