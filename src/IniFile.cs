@@ -228,12 +228,11 @@ namespace IniIO
 		{
 			// A missing key or a value that is not a number yields the default 0, so 0 cannot be
 			// told apart from absence.
-			int Rc = Kernel32.GetPrivateProfileIntA(
+			return Kernel32.GetPrivateProfileIntA(
 				this.StringToByte(AppName),
 				this.StringToByte(KeyName),
 				0,
 				this.FullIniFile);
-			return Rc;
 		}
 
 		/// <summary>
@@ -269,14 +268,13 @@ namespace IniIO
 		/// <returns>einen bool-Wert(result) welcher angibt ob der Wert gesetzt werden konnte</returns>
 		public bool SetString(string AppName, string KeyName, string Value)
 		{
-			bool result = Kernel32.WritePrivateProfileStringA(
+			return Kernel32.WritePrivateProfileStringA(
 				this.StringToByte(AppName),
 				this.StringToByte(KeyName),
 				// Encoded with the charset's code page and escaped, as GetString unescapes and decodes it.
 				this.StringToByte(System.Text.Encoding.Latin1.GetString(System.Text.Encoding.GetEncoding(
 					this.GetCodePage(this.charset)).GetBytes(Value)).Replace("\\", "\\\\").Replace("\n", "\\n")),
 				this.FullIniFile);
-			return result;
 		}
 
 		/// <summary>
@@ -290,12 +288,11 @@ namespace IniIO
 		/// <returns>einen bool-Wert(result) welcher angibt ob der Wert gesetzt werden konnte</returns>
 		public bool SetInt(string AppName, string KeyName, int Value)
 		{
-			bool result = Kernel32.WritePrivateProfileStringA(
+			return Kernel32.WritePrivateProfileStringA(
 				this.StringToByte(AppName),
 				this.StringToByte(KeyName),
 				this.StringToByte(string.Format("{0}",Value)),
 				this.FullIniFile);
-			return result;
 		}
 	}
 }
