@@ -174,7 +174,7 @@ namespace IniIO
 				this.StringToByte(KeyName),
 				null,
 				ByteArray,
-				260,
+				ByteArray.Length,
 				this.FullIniFile);
             // Rc is the number of bytes copied; 0 means the key is missing or empty, and both give
             // null because the default is null.
@@ -208,7 +208,7 @@ namespace IniIO
 				this.StringToByte(KeyName),
 				null,
 				ByteArray,
-				260,
+				ByteArray.Length,
 				this.FullIniFile);
 			// The raw buffer is returned whole, 260 bytes with NUL padding after the value, not
 			// trimmed to Rc.
@@ -246,7 +246,7 @@ namespace IniIO
 			byte[] ByteArray = new byte[2048];
 			int Rc = Kernel32.GetPrivateProfileSectionNames(
 				ByteArray,
-				2048,
+				ByteArray.Length,
 				this.FullIniFile);
 			if(Rc>0)
 			{
